@@ -602,6 +602,7 @@ namespace mirmodC
 					
 					
 					Console.WriteLine("sRNA fasta file "+filename+" not found !!!");
+					Environment.Exit(0);
 					
 				}
 				
