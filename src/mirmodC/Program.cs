@@ -56,6 +56,7 @@ namespace mirmodC
 		 public static string option3="No";
 		 public static string optionA="No";
 		 public static string optionT="No";
+		 public static string option5A="No",option5T="No",option3A="No",option3T="No";
 		 public static int finalerror =0;
 		public static string output_folder = Environment.CurrentDirectory;
 		public static Hashtable mature2modi=new Hashtable();
@@ -157,9 +158,10 @@ namespace mirmodC
 				}
 				
 				if (arg.Equals("-5A")) {
-					D55=1;    
+					D55+=1;    
 					option5="yes";
 					optionA="yes";
+					option5A="yes";
 				}
 				
 				
@@ -167,6 +169,7 @@ namespace mirmodC
 					D55+=1;
 					option5="yes";
 					optionT="yes";
+					option5T="yes";
 				}
 				
 				
@@ -176,13 +179,16 @@ namespace mirmodC
 					option5="yes";
 					optionA="yes";
 					optionT="yes";
+					option5A="yes";
+					option5T="yes";
 				}
 				
 				
 				if (arg.Equals("-3A")) {
-					D333=1;
+					D333+=1;
 					option3="yes";
 					optionA="yes";
+					option3A="yes";
 				}
 				
 				
@@ -190,6 +196,7 @@ namespace mirmodC
 					D333+=1;
 					option3="yes";
 					optionT="yes";
+					option3T="yes";
 				}
 				
 				
@@ -199,6 +206,8 @@ namespace mirmodC
 					option3="yes";
 					optionA="yes";
 					optionT="yes";
+					option3A="yes";
+					option3T="yes";
 				}
 				
 				
@@ -379,7 +388,7 @@ namespace mirmodC
 			if(prime3addition.Keys.Count==0)
 				{
 					
-						if (option3.Equals("yes")&&optionA.Equals("yes")) {
+						if (option3A.Equals("yes")) {
 						Console.WriteLine("No 3' addition found");
 					} else {
 						Console.WriteLine("No 3' addition data for you ");	
@@ -422,7 +431,7 @@ namespace mirmodC
 				if(prime5addition.Keys.Count==0)
 				{
 					
-						if (option5.Equals("yes")&&optionA.Equals("yes")) {
+						if (option5A.Equals("yes")) {
 						Console.WriteLine("No 5' addition found");
 					} else {
 						Console.WriteLine("No 5' addition found");	
@@ -463,7 +472,7 @@ namespace mirmodC
 				
 				if(prime3trimming.Keys.Count==0)
 				{
-						if (option3.Equals("yes")&&optionT.Equals("yes")) {
+						if (option3T.Equals("yes")) {
 						Console.WriteLine("No 3' trimming found");
 					} else {
 					}
@@ -506,7 +515,7 @@ namespace mirmodC
 				if(prime5trimming.Keys.Count==0)
 				{
 					
-							if (option5.Equals("yes")&&optionT.Equals("yes")) {
+							if (option5T.Equals("yes")) {
 						Console.WriteLine("No 5' trimming found");
 					} else {
 					}				
@@ -1053,7 +1062,7 @@ namespace mirmodC
 				}
 				
 				// Average length of modifications
-				int templen= numofseq/final_array_output.Count;
+				int templen= numofseq/Math.Max(final_array_output.Count,1);
 				l43 = templen.ToString();
 				
 				int yvalue= maturecount.Count+3;
@@ -1067,7 +1076,7 @@ namespace mirmodC
 				}
 				
 				
-				KeyValuePair<string, int> pair = (from d1 in dict orderby d1.Value descending select d1).First();
+				KeyValuePair<string, int> pair = (from d1 in dict orderby d1.Value descending select d1).DefaultIfEmpty(new KeyValuePair<string, int>("None", 0)).First();
 				
 				string keyV = pair.Key;
 				int valueV = pair.Value;
@@ -1081,31 +1090,31 @@ namespace mirmodC
 				l31=total_miRNA_reads_in_sample.ToString();
 				l33=total_modified.ToString();
 				
-				a5=Math.Round((Convert.ToDecimal(total_modified_reads_with_5A*100)/total_modified), 2);
-				 a3=Math.Round((Convert.ToDecimal(total_modified_reads_with_3A*100)/total_modified), 2);
-				 t5=Math.Round((Convert.ToDecimal(total_modified_reads_with_5T*100)/total_modified), 2);
-				 t3=Math.Round((Convert.ToDecimal(total_modified_reads_with_3T*100)/total_modified), 2);
+				a5=Math.Round((Convert.ToDecimal(total_modified_reads_with_5A*100)/Math.Max(total_modified,1)), 2);
+				 a3=Math.Round((Convert.ToDecimal(total_modified_reads_with_3A*100)/Math.Max(total_modified,1)), 2);
+				 t5=Math.Round((Convert.ToDecimal(total_modified_reads_with_5T*100)/Math.Max(total_modified,1)), 2);
+				 t3=Math.Round((Convert.ToDecimal(total_modified_reads_with_3T*100)/Math.Max(total_modified,1)), 2);
 				
 						
-				if(optionA.Equals("yes") && option5.Equals("yes"))
+				if(option5A.Equals("yes"))
 				{
 				l38="Total number of reads with 5' addition: ";
 				l39=total_modified_reads_with_5A.ToString()+" ("+a5.ToString()+"%)";
 				}
 				
-				if(optionA.Equals("yes") && option3.Equals("yes"))
+				if(option3A.Equals("yes"))
 				{
 					l34="Total number of reads with 3' addition: ";
 				l35=total_modified_reads_with_3A.ToString()+" ("+a3.ToString()+"%)";
 				}
 				
-				if(optionT.Equals("yes") && option5.Equals("yes"))
+				if(option5T.Equals("yes"))
 				{
 					l36="Total number of reads with 5' trimming: ";
 				l37=total_modified_reads_with_5T.ToString()+" ("+t5.ToString()+"%)";
 				}
 				
-				if(optionT.Equals("yes") && option3.Equals("yes"))
+				if(option3T.Equals("yes"))
 				{
 					l40="Total number of reads with 3' trimming: ";
 				l41=total_modified_reads_with_3T.ToString()+" ("+t3.ToString()+"%)";
@@ -1170,7 +1179,7 @@ namespace mirmodC
 						char[] delimiterChars1 =	{	'\n' };
 					
 						
-						string[] arr1 = alignkid.Split(delimiterChars1);
+						string[] arr1 = alignkid.Split(delimiterChars1, StringSplitOptions.RemoveEmptyEntries);
 						header=newid+"\t"+arr[6].ToString()+'\t'+arr1.Length+'\t'+arr[1].ToString()+"\t"+totalmodifiedvalue+"\t"+count_three_count+'\t'+count_five_count+"\t";
 						tab5data.Add(header);
 						// clearing these variables to ready for next entry
@@ -1205,7 +1214,7 @@ namespace mirmodC
 				 sd=getStandardDeviation(iList);
 		          
 				
-				mean = iList.Average();
+				mean = iList.DefaultIfEmpty().Average();
 				
 				
 				double degffa2=0;
@@ -1239,7 +1248,7 @@ namespace mirmodC
 		
 		private double getStandardDeviation(List<double> doubleList)
 			        {
-			            double average = doubleList.Average();
+			            double average = doubleList.DefaultIfEmpty().Average();
 			            double sumOfSquaresOfDifferences = 0.00;
 			            double sums=0.00;
 			            foreach (double value in doubleList)
@@ -1281,6 +1290,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 		/// code to read bytes in entry
 					
 					char prime = Convert.ToChar( sr_ngs.Read() );
+					if( prime != '>' && sr_ngs.EndOfStream ) newmatturemod1 += prime.ToString();
 					if( prime == '>' || sr_ngs.EndOfStream ) {
 						
 						if (entryprize != 0) {
@@ -1328,7 +1338,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												
 												classrnaresult=0;
-												if(option5.Equals("yes"))
+												if(option5T.Equals("yes"))
 												{
 													Match m55=Regex.Match(rcs1,re9,RegexOptions.IgnoreCase);
 													if(m55.Success){
@@ -1336,6 +1346,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 														Mods55=m55.Groups[1].Value.ToString();
 														classrnaresult=1;
 												
+														if(countofentry<rtq || !other.Equals("yes"))
 														if (prime5trimming.ContainsKey(Mods55))
 														{
 															prime5trimming[Mods55]=Convert.ToInt64(prime5trimming[Mods55])+Convert.ToInt64(countofentry);
@@ -1407,7 +1418,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 														}
 													}
 												}
-												if((option3.Equals("yes"))&& classrnaresult!=1)
+												if((option3T.Equals("yes"))&& classrnaresult!=1)
 												{
 													Match m555=Regex.Match(rcs1,"^"+newmatturemod2+"([ATGC]+)$",RegexOptions.IgnoreCase);
 										
@@ -1415,6 +1426,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 														classrnaresult=1;
 														Mods55=m555.Groups[1].Value.ToString();
 													
+														if(countofentry<rtq || !other.Equals("yes"))
 														if (prime3trimming.ContainsKey(Mods55))
 														{
 															prime3trimming[Mods55]=Convert.ToInt64(prime3trimming[Mods55])+Convert.ToInt64(countofentry);
@@ -1519,7 +1531,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												string Mods55 = null;
 												classrnaresult=0;
-												if(option5.Equals("yes"))
+												if(option5A.Equals("yes"))
 												{
 													Match m55=Regex.Match(newmatturemod2,re9,RegexOptions.IgnoreCase);
 													if(m55.Success){
@@ -1527,6 +1539,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 														Mods55=m55.Groups[1].Value.ToString();
 														classrnaresult=1;
 												
+														if(countofentry<rtq || !other.Equals("yes"))
 														if (prime5addition.ContainsKey(Mods55))
 														{
 															prime5addition[Mods55]=Convert.ToInt64(prime5addition[Mods55])+Convert.ToInt64(countofentry);
@@ -1583,7 +1596,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 														}
 													}
 												}
-												if((option3.Equals("yes"))&& classrnaresult!=1)
+												if((option3A.Equals("yes"))&& classrnaresult!=1)
 												{
 													Match m555=Regex.Match(newmatturemod2,"^"+rcs1+"([ATGC]+)$",RegexOptions.IgnoreCase);
 										
@@ -1592,6 +1605,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 													
 														Mods55=m555.Groups[1].Value.ToString();
 													
+														if(countofentry<rtq || !other.Equals("yes"))
 														if (prime3addition.ContainsKey(Mods55))
 														{
 															prime3addition[Mods55]=Convert.ToInt64(prime3addition[Mods55])+Convert.ToInt64(countofentry);

@@ -76,8 +76,8 @@ namespace mirmodC.Tests
 				+ "Total number of reads with 5' addition: #Total number of reads with 3' addition: #"
 				+ "Total number of reads with 5' trimming: #Total number of reads with 3' trimming: #", mod[0]);
 			Assert.Equal(new[] {
-				"mir-a#TGAGGTAGTAGGTTGTATAGTT#4#100#155#55#100#0.6971849950807399",
-				"mir-b#TAGCTTATCAGACTGATGTTGA#3#80#35#0#35#-0.6971849950807399",
+				"mir-a#TGAGGTAGTAGGTTGTATAGTT#3#100#155#55#100#0.6922935180190629",
+				"mir-b#TAGCTTATCAGACTGATGTTGA#2#80#35#0#35#-0.6922935180190629",
 				"=",
 			}, mod.TakeLast(3));
 		}
@@ -86,10 +86,30 @@ namespace mirmodC.Tests
 		[InlineData("-5AT -3AT -t 25", "r3_x100 r4_x30 r7_x25")]
 		[InlineData("-E -5AT -3AT", "r4_x30 r5_x20 r6_x15 r7_x25")]
 		[InlineData("-3A", "r7_x25")]
+		[InlineData("-5A -3T", "r4_x30 r6_x15")]
 		public void FiltersKeepOnlyTheirReads(string options, string reads)
 		{
 			var r = Run(Inputs + options);
 			Assert.Equal(reads.Split(' '), r.Lines("Detailed_result.tsv").Select(l => l.Split('\t')[2]));
+		}
+
+		// -E drops r3, the only 5' trimming left above -t 50, so nothing is found and nothing may be counted.
+		[Fact]
+		public void RunWithoutModificationsReportsNone()
+		{
+			var r = Run(Inputs + "-E -5AT -3AT -t 50");
+			Assert.Equal("", r.Err);
+			Assert.Contains("No 5' trimming found", r.Out);
+			Assert.Empty(r.Lines("Detailed_result.tsv"));
+			Assert.Empty(r.Lines("FrequencyTable_OTG.xls"));
+			Assert.StartsWith("3#0#0#None with 0 modified reads#415#280#0#0#0 (0%)#", r.Lines("session1.mod")[0]);
+		}
+
+		[Fact]
+		public void LastReadWithoutNewlineKeepsItsLastBase()
+		{
+			var r = Run("-f input -m {0}/miRNA.fa -a {0}/bowtie.aln -3T", ">r4_x30\nTGAGGTAGTAGGTTGTATAG");
+			Assert.Equal("TT", r.Lines("Detailed_result.tsv").Single().Split('\t')[5]);
 		}
 
 		[Theory]
@@ -106,8 +126,8 @@ namespace mirmodC.Tests
 		[InlineData("-f {0}/sRNA.fa -a {0}/bowtie.aln -5A", null, "miRNA fasta file not found!!! please provide this file with -m option")]
 		[InlineData("-f {0}/sRNA.fa -m {0}/miRNA.fa -5A", null, "Bowtie generated alignment file not found!!! please provide this file with -a option")]
 		[InlineData(Inputs, null, "You forgot to specify the modification type to be searched")]
-		[InlineData(Inputs + "-5A -5T", null, "Specify 'either -5A' or '-5T' or '-5AT' !!!")]
-		[InlineData(Inputs + "-3T -3AT", null, "Specify 'either -3A' or '-3T' or '-3AT' !!!")]
+		[InlineData(Inputs + "-5T -5A", null, "Specify 'either -5A' or '-5T' or '-5AT' !!!")]
+		[InlineData(Inputs + "-3AT -3A", null, "Specify 'either -3A' or '-3T' or '-3AT' !!!")]
 		[InlineData("-f nothere.fa -m {0}/miRNA.fa -a {0}/bowtie.aln -5A", null, "sRNA fasta file nothere.fa not found !!!")]
 		[InlineData("-f {0}/sRNA.fa -m nothere.fa -a {0}/bowtie.aln -5A", null, "miRNA fasta file nothere.fa not found !!!")]
 		[InlineData("-f {0}/sRNA.fa -m {0}/miRNA.fa -a nothere.aln -5A", null, "Alignment file nothere.aln not found !!!")]
