@@ -730,7 +730,6 @@ namespace mirmodC
 							string tempseq = null;
 							Regex match2=new Regex("_x(\\d*)");
 							Regex match3 = new Regex("\\|");
-							string idcount=null;
 						
 							int countofmiRNAfasta=0;
 							if(m2.Success)		// Fasta entry at line 1
@@ -1065,7 +1064,6 @@ namespace mirmodC
 				int templen= numofseq/Math.Max(final_array_output.Count,1);
 				l43 = templen.ToString();
 				
-				int yvalue= maturecount.Count+3;
 				string trv1=maturecount.Count.ToString();
 				l6 = trv1.ToString();
 				l7 =tableer.ToString();
@@ -1083,7 +1081,6 @@ namespace mirmodC
 				l8 = keyV.ToString()+" with "+valueV.ToString()+" modified reads";
 				
 				total_modified = total_modified_reads_with_3A+total_modified_reads_with_3T+total_modified_reads_with_5A+total_modified_reads_with_5T;
-				long total_miR_count_temp =(long) (total_miRNA_reads_in_sample);
 				perTM=Math.Round((Convert.ToDecimal(total_modified*100)/total_reads_in_sample),0);
 				perTother = (100 - perTM);
 				l29=total_reads_in_sample.ToString();
@@ -1274,14 +1271,12 @@ public static void RunNGS(string filename_ngs,int readthresh)
 		int countofentry=0;
 		
 		Regex match2=new Regex("_x(\\d*)");
-		string vta=null;
 		StreamReader sr_ngs=new StreamReader(filename_ngs);
 		string newmatturemod2=null;
 		string newmatturemod1=null;
 		string modline=null;
 		int entryprize=0;
 		
-		Dictionary<string,string>xapo=new Dictionary<string, string>();
 		
 		Regex match=new Regex(">");
 		
