@@ -406,9 +406,8 @@ namespace mirmodC
 					
 					sr.WriteLine("3' addition");
 					
-					foreach(string w in prime3addition.Keys)
+					foreach(string key in prime3addition.Keys)
 					 {
-						string key=w;
 						
 						decimal val3p=Math.Round((Convert.ToDecimal(prime3addition[key])*100)/total_modified_reads_with_3A,3);
 						
@@ -452,9 +451,8 @@ namespace mirmodC
 					sr.WriteLine("5' addition");
 					string tem5="";
 					
-					foreach(string w in prime5addition.Keys)
+					foreach(string key in prime5addition.Keys)
 					{
-						string key=w;
 						decimal val5p=Math.Round((Convert.ToDecimal(prime5addition[key])*100)/total_modified_reads_with_5A,3);
 						newmatturemodstring5p[tempprimecount1]=val5p.ToString()+"%";
 						
@@ -489,9 +487,8 @@ namespace mirmodC
 					sr.WriteLine("3' Trimming");
 					string tem6="";
 					
-					foreach(string w in prime3trimming.Keys)
+					foreach(string key in prime3trimming.Keys)
 					{
-						string key=w;
 						
 						decimal val3pt=Math.Round((Convert.ToDecimal(prime3trimming[key])*100)/total_modified_reads_with_3T,3);
 						newmatturemodstring3pt[tempprimecount2]=val3pt.ToString()+"%";
@@ -534,9 +531,8 @@ namespace mirmodC
 					sr.WriteLine("5' Trimming");
 					string tem7="";
 					
-					foreach(string w in prime5trimming.Keys)
+					foreach(string key in prime5trimming.Keys)
 					{
-						string key=w;
 						
 						
 						decimal val5pt=Math.Round((Convert.ToDecimal(prime5trimming[key])*100)/total_modified_reads_with_5T,3);
@@ -942,11 +938,10 @@ namespace mirmodC
 				{
 					
 					
-					string newmatturemod=line;
 					
 					char[] delimiterChars =	{	'\t' };
 					
-					string[] arr = newmatturemod.Split(delimiterChars);
+					string[] arr = line.Split(delimiterChars);
 					
 					// length of modification
 					
@@ -1136,11 +1131,10 @@ namespace mirmodC
 				{
 					
 					
-					string newmatturemod=line;
 					
 					char[] delimiterChars =	{	'\t' };
 					
-					string[] arr = newmatturemod.Split(delimiterChars);
+					string[] arr = line.Split(delimiterChars);
 					
 					
 					newid=arr[0].ToString();
@@ -1188,15 +1182,14 @@ namespace mirmodC
 				
 				
 				
-				foreach(string rweaa2 in tab5data)
+				foreach(string line in tab5data)
 				{
 					
 					
-					string newmatturemod=rweaa2;
 					
 					char[] delimiterChars =	{	'\t' };
 					
-					string[] arr = newmatturemod.Split(delimiterChars);
+					string[] arr = line.Split(delimiterChars);
 					
 					
 					newid=arr[0].ToString();
@@ -1216,15 +1209,14 @@ namespace mirmodC
 				
 				double degffa2=0;
 				
-				foreach(string rewwa2 in tab5data)
+				foreach(string line in tab5data)
 				{
 					
 					
-					string newmatturemod=rewwa2;
 					
 					char[] delimiterChars =	{	'\t' };
 					
-					string[] arr = newmatturemod.Split(delimiterChars);
+					string[] arr = line.Split(delimiterChars);
 					
 					
 					newid=arr[0].ToString();
@@ -1704,9 +1696,9 @@ public static void RunNGS(string filename_ngs,int readthresh)
 				try {
 					tw.Write(sessiontext);
 					
-					foreach(int ckjker in length_of_mod.Keys)
+					foreach(int modlength in length_of_mod.Keys)
 					{
-						sessiontext=ckjker.ToString()+'#'+length_of_mod[ckjker].ToString()+'\n';
+						sessiontext=modlength.ToString()+'#'+length_of_mod[modlength].ToString()+'\n';
 						
 						tw.Write(sessiontext);
 					}
@@ -1718,14 +1710,13 @@ public static void RunNGS(string filename_ngs,int readthresh)
 					gar=a5+"\t"+a3+"\t"+t5+"\t"+t3+"\n=\n";
 					tw.Write(gar);
 					
-					foreach(string jugjghkm in maturecount.Keys)
+					foreach(string mirnaid in maturecount.Keys)
 					{
-						string htv=(string)jugjghkm;
 						
-						int y1=int.Parse(modicount[htv].ToString());
-						int y2=int.Parse(maturecount[htv].ToString());
+						int y1=int.Parse(modicount[mirnaid].ToString());
+						int y2=int.Parse(maturecount[mirnaid].ToString());
 						
-						string tvr1=htv+'\t'+y2+'\t'+y1+'\n';
+						string tvr1=mirnaid+'\t'+y2+'\t'+y1+'\n';
 						tw.Write(tvr1);
 
 					}
@@ -1734,12 +1725,11 @@ public static void RunNGS(string filename_ngs,int readthresh)
 
 					tw.Write(sessiontext);
 
-					foreach(string hj in mature_details1.Keys)
+					foreach(string mirnaid in mature_details1.Keys)
 					{
-						string bs=(string)hj;
 
 						
-						string dates=bs+'#'+mature_details1[bs].ToString()+"\n";
+						string dates=mirnaid+'#'+mature_details1[mirnaid].ToString()+"\n";
 
 						tw.Write(dates);
 					}
@@ -1748,13 +1738,12 @@ public static void RunNGS(string filename_ngs,int readthresh)
 
 					tw.Write(sessiontext);
 
-					foreach(string bjgu in mature2modi.Keys)
+					foreach(string mirnaid in mature2modi.Keys)
 					{
-						string bs=(string)bjgu;
 
-						string bs2=mature2modi[bs].ToString().Replace('\n','\t');
+						string bs2=mature2modi[mirnaid].ToString().Replace('\n','\t');
 						
-						string dates=bs+'#'+bs2+'\n';
+						string dates=mirnaid+'#'+bs2+'\n';
 
 						tw.Write(dates);
 					}
@@ -1763,11 +1752,10 @@ public static void RunNGS(string filename_ngs,int readthresh)
 
 					tw.Write(sessiontext);
 
-					foreach(string fr in modified_details1.Keys)
+					foreach(string readid in modified_details1.Keys)
 					{
-						string bs=(string)fr;
 
-						tw.Write(bs+'#'+modified_details1[bs].ToString()+'\n');
+						tw.Write(readid+'#'+modified_details1[readid].ToString()+'\n');
 					}
 
 					sessiontext="=\n";
@@ -1777,12 +1765,11 @@ public static void RunNGS(string filename_ngs,int readthresh)
 					tw.Write(sessiontext);
 
 
-					foreach(string ghytyj in mature_details.Keys)
+					foreach(string mirnaid in mature_details.Keys)
 					{
-						string bs=(string)ghytyj;
-						string tempname=mature_details[bs].ToString().Replace('\n','\t');
+						string tempname=mature_details[mirnaid].ToString().Replace('\n','\t');
 						
-						string dates=bs+'#'+(tempname)+'\n';
+						string dates=mirnaid+'#'+(tempname)+'\n';
 						tw.Write(dates);
 					}
 
@@ -1790,23 +1777,21 @@ public static void RunNGS(string filename_ngs,int readthresh)
 
 					tw.Write(sessiontext);
 
-					foreach(string vdfhjj in modified_details.Keys)
+					foreach(string mirnaread in modified_details.Keys)
 					{
-						string bs=(string)vdfhjj;
 
-						tw.Write(bs+'#'+modified_details[bs].ToString().Replace('\n','\t')+'\n');
+						tw.Write(mirnaread+'#'+modified_details[mirnaread].ToString().Replace('\n','\t')+'\n');
 					}
 
 					sessiontext="=\n";
 
 					tw.Write(sessiontext);
 
-						foreach(string tgt in final_array_output)
+						foreach(string line in final_array_output)
 					{
-						string bs=(string)tgt;
 
 						
-						sessiontext=(string)bs+'\n';
+						sessiontext=line+'\n';
 						tw.Write(sessiontext);
 
 						
@@ -1818,11 +1803,10 @@ public static void RunNGS(string filename_ngs,int readthresh)
 					tw.Write(sessiontext);
 
 					
-foreach(string ards in prime3addition.Keys)
+foreach(string modseq in prime3addition.Keys)
 {
 	
-		string w2=(string)ards;
-		string tempstr=w2+'#'+prime3addition[w2].ToString()+"\n";
+		string tempstr=modseq+'#'+prime3addition[modseq].ToString()+"\n";
 		tw.Write(tempstr);
 		
 }
@@ -1831,11 +1815,10 @@ foreach(string ards in prime3addition.Keys)
 
 					tw.Write(sessiontext);
 					
-foreach(string ghtg in prime5addition.Keys)
+foreach(string modseq in prime5addition.Keys)
 {
 	
-		string w2=(string)ghtg;
-		string tempstr=w2+'#'+prime5addition[w2].ToString()+"\n";
+		string tempstr=modseq+'#'+prime5addition[modseq].ToString()+"\n";
 		tw.Write(tempstr);
 		
 }
@@ -1843,11 +1826,10 @@ sessiontext="=\n";
 
 					tw.Write(sessiontext);
 
-foreach(string ghtgdf in prime5trimming.Keys)
+foreach(string modseq in prime5trimming.Keys)
 {
 	
-		string w2=(string)ghtgdf;
-		string tempstr=w2+'#'+prime5trimming[w2].ToString()+"\n";
+		string tempstr=modseq+'#'+prime5trimming[modseq].ToString()+"\n";
 		tw.Write(tempstr);
 		
 }
@@ -1855,11 +1837,10 @@ sessiontext="=\n";
 
 					tw.Write(sessiontext);
 					
-foreach(string ghtg2 in prime3trimming.Keys)
+foreach(string modseq in prime3trimming.Keys)
 {
 	
-		string w2=(string)ghtg2;
-		string tempstr=w2+'#'+prime3trimming[w2].ToString()+"\n";
+		string tempstr=modseq+'#'+prime3trimming[modseq].ToString()+"\n";
 		tw.Write(tempstr);
 		
 }
@@ -1874,11 +1855,10 @@ sessiontext="\n=\n";
 
 					tw.Write(sessiontext);
 //Four Stepper Hashes
-foreach(string bbdt in miRNA2miRNA.Keys)
+foreach(string mirnaid in miRNA2miRNA.Keys)
 {
 	
-		string w2=(string)bbdt;
-		string tempstr=w2+'#'+miRNA2miRNA[w2].ToString()+"\n";
+		string tempstr=mirnaid+'#'+miRNA2miRNA[mirnaid].ToString()+"\n";
 		tw.Write(tempstr);
 		
 }
@@ -1888,15 +1868,14 @@ sessiontext="=\n";
 					
 
 // <<----------------- THREE STEP ------------------>>
-foreach(string bdr46 in tab5data)
+foreach(string line in tab5data)
 				{
 					
 					
-					string newmatturemod=bdr46;
 					
 					char[] delimiterChars =	{	'\t' };
 					
-					string[] arr = newmatturemod.Split(delimiterChars);
+					string[] arr = line.Split(delimiterChars);
 					
 					
 					string newid=arr[0].ToString();
