@@ -1307,11 +1307,10 @@ public static void RunNGS(string filename_ngs,int readthresh)
 											
 											string re4= "(.*)\\t(.*)\\t(\\d*)";
 											
-											foreach(var lightpink in found_mature_in_aln.Keys)
+											foreach(string maturereadid in found_mature_in_aln.Keys)
 											{
-												string hota=lightpink;
 												
-												MatchCollection mn=Regex.Matches(found_mature_in_aln[hota].ToString(),re4,RegexOptions.IgnoreCase);
+												MatchCollection mn=Regex.Matches(found_mature_in_aln[maturereadid],re4,RegexOptions.IgnoreCase);
 												
 												string rcs=mn[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
 												string rcs1=mn[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
@@ -1504,11 +1503,10 @@ public static void RunNGS(string filename_ngs,int readthresh)
 										{
 										
 											string re4= "(.*)\\t(.*)\\t(\\d*)";
-											foreach(var khaki in found_mature_in_aln.Keys)
+											foreach(string maturereadid in found_mature_in_aln.Keys)
 											{
-												string hota=khaki;
 												
-												MatchCollection mn=Regex.Matches(found_mature_in_aln[hota].ToString(),re4);
+												MatchCollection mn=Regex.Matches(found_mature_in_aln[maturereadid],re4);
 												
 												string rcs=mn[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
 												string rcs1=mn[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
