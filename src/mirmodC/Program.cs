@@ -1312,35 +1312,35 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												MatchCollection mn=Regex.Matches(found_mature_in_aln[maturereadid],re4,RegexOptions.IgnoreCase);
 												
-												string rcs=mn[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
-												string rcs1=mn[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
+												string mirnaid=mn[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
+												string mirnaseq=mn[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
 												    
 												
-												int rtq=int.Parse(mn[0].Groups[3].Value.ToString());
+												int mirnacount=int.Parse(mn[0].Groups[3].Value.ToString());
 												
 												string re9="^([ATGC]+)"+newmatturemod2+"$";
 												
-												string Mods55 = null;
+												string modseq = null;
 												
 												
 												classrnaresult=0;
 												if(option5T.Equals("yes"))
 												{
-													Match m55=Regex.Match(rcs1,re9,RegexOptions.IgnoreCase);
+													Match m55=Regex.Match(mirnaseq,re9,RegexOptions.IgnoreCase);
 													if(m55.Success){
 												
-														Mods55=m55.Groups[1].Value.ToString();
+														modseq=m55.Groups[1].Value.ToString();
 														classrnaresult=1;
 												
-														if(countofentry<rtq || !other.Equals("yes"))
-														if (prime5trimming.ContainsKey(Mods55))
+														if(countofentry<mirnacount || !other.Equals("yes"))
+														if (prime5trimming.ContainsKey(modseq))
 														{
-															prime5trimming[Mods55]=Convert.ToInt64(prime5trimming[Mods55])+Convert.ToInt64(countofentry);
+															prime5trimming[modseq]=Convert.ToInt64(prime5trimming[modseq])+Convert.ToInt64(countofentry);
 														}
 												
 														else
 														{
-															prime5trimming[Mods55]=Convert.ToInt64(countofentry);
+															prime5trimming[modseq]=Convert.ToInt64(countofentry);
 														}
 												
 														if(found_mature_in_aln.ContainsKey(header))
@@ -1351,25 +1351,25 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												
 															MatchCollection mn557=Regex.Matches(found_mature_in_aln[header].ToString(),re9557,RegexOptions.IgnoreCase);
-															string matureid559=mn557[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
-															string matureseq559=mn557[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
+															string newmirnaid=mn557[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
+															string newmirnaseq=mn557[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
 													
 												
-															miRNA2miRNA[rcs]=rcs+"\t"+rcs1+"\t"+rtq+"\t"+matureid559+"\t"+matureseq559+"\t"+Mods55+"\t"+countofentry;
+															miRNA2miRNA[mirnaid]=mirnaid+"\t"+mirnaseq+"\t"+mirnacount+"\t"+newmirnaid+"\t"+newmirnaseq+"\t"+modseq+"\t"+countofentry;
 														}
 												
 											
-														if(countofentry>=rtq)
+														if(countofentry>=mirnacount)
 														{
 															if(other.Equals("yes"))
 															{
 													
 															}
 															else{
-																modline=rcs+"\t"+rtq.ToString()+"\t"+header+"\t"+countofentry+"\t"+"5' trimming"+"\t"+Mods55+"\t"+rcs1+"\t"+rcs1.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
+																modline=mirnaid+"\t"+mirnacount.ToString()+"\t"+header+"\t"+countofentry+"\t"+"5' trimming"+"\t"+modseq+"\t"+mirnaseq+"\t"+mirnaseq.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
 												
 																Console.Write("I");
-																mature2modi[rcs]+=header+"\n";
+																mature2modi[mirnaid]+=header+"\n";
 												
 																final_array_output.Add(modline);
 																if(!hashterizer.ContainsKey(header))
@@ -1387,10 +1387,10 @@ public static void RunNGS(string filename_ngs,int readthresh)
 														else
 														{
 												
-															modline=rcs+"\t"+rtq.ToString()+"\t"+header+"\t"+countofentry+"\t"+ "5' trimming"+"\t"+Mods55+"\t"+rcs1+"\t"+rcs1.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
+															modline=mirnaid+"\t"+mirnacount.ToString()+"\t"+header+"\t"+countofentry+"\t"+ "5' trimming"+"\t"+modseq+"\t"+mirnaseq+"\t"+mirnaseq.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
 											
 															Console.Write("I");
-															mature2modi[rcs]+=header+"\n" ;
+															mature2modi[mirnaid]+=header+"\n" ;
 															final_array_output.Add(modline);
 															if(!hashterizer.ContainsKey(header))
 															{
@@ -1406,22 +1406,22 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												}
 												if((option3T.Equals("yes"))&& classrnaresult!=1)
 												{
-													Match m555=Regex.Match(rcs1,"^"+newmatturemod2+"([ATGC]+)$",RegexOptions.IgnoreCase);
+													Match m555=Regex.Match(mirnaseq,"^"+newmatturemod2+"([ATGC]+)$",RegexOptions.IgnoreCase);
 										
 													if(m555.Success){
 														classrnaresult=1;
-														Mods55=m555.Groups[1].Value.ToString();
+														modseq=m555.Groups[1].Value.ToString();
 													
-														if(countofentry<rtq || !other.Equals("yes"))
-														if (prime3trimming.ContainsKey(Mods55))
+														if(countofentry<mirnacount || !other.Equals("yes"))
+														if (prime3trimming.ContainsKey(modseq))
 														{
-															prime3trimming[Mods55]=Convert.ToInt64(prime3trimming[Mods55])+Convert.ToInt64(countofentry);
+															prime3trimming[modseq]=Convert.ToInt64(prime3trimming[modseq])+Convert.ToInt64(countofentry);
 													
 														}
 												
 														else
 														{
-															prime3trimming[Mods55]=Convert.ToInt64(countofentry);
+															prime3trimming[modseq]=Convert.ToInt64(countofentry);
 													
 														}
 												
@@ -1433,25 +1433,25 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												
 															MatchCollection mn557=Regex.Matches(found_mature_in_aln[header].ToString(),re9557,RegexOptions.IgnoreCase);
-															string matureid559=mn557[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
-															string matureseq559=mn557[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
+															string newmirnaid=mn557[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
+															string newmirnaseq=mn557[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
 													
-															miRNA2miRNA[rcs]=rcs+"\t"+rcs1+"\t"+rtq+"\t"+matureid559+"\t"+matureseq559+"\t"+Mods55+"\t"+countofentry;
+															miRNA2miRNA[mirnaid]=mirnaid+"\t"+mirnaseq+"\t"+mirnacount+"\t"+newmirnaid+"\t"+newmirnaseq+"\t"+modseq+"\t"+countofentry;
 													
 														}
 												
 											
-														if(countofentry>=rtq)
+														if(countofentry>=mirnacount)
 														{
 															if(other.Equals("yes"))
 															{
 													
 															}
 															else{
-																modline=rcs+"\t"+rtq.ToString()+"\t"+header+"\t"+countofentry+"\t"+"3' trimming"+"\t"+Mods55+"\t"+rcs1+"\t"+rcs1.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
+																modline=mirnaid+"\t"+mirnacount.ToString()+"\t"+header+"\t"+countofentry+"\t"+"3' trimming"+"\t"+modseq+"\t"+mirnaseq+"\t"+mirnaseq.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
 												 	
 												 			
-																mature2modi[rcs]+=header+"\n" ;
+																mature2modi[mirnaid]+=header+"\n" ;
 												
 																final_array_output.Add(modline);
 																Console.Write("I");
@@ -1470,12 +1470,12 @@ public static void RunNGS(string filename_ngs,int readthresh)
 														{
 												
 												
-															modline=rcs+"\t"+rtq.ToString()+"\t"+header+"\t"+countofentry+"\t"+"3' trimming"+"\t"+Mods55+"\t"+rcs1+"\t"+rcs1.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
+															modline=mirnaid+"\t"+mirnacount.ToString()+"\t"+header+"\t"+countofentry+"\t"+"3' trimming"+"\t"+modseq+"\t"+mirnaseq+"\t"+mirnaseq.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
 											
 															final_array_output.Add(modline);
 											
 															Console.Write("I");
-															mature2modi[rcs]+=header+"\n" ;
+															mature2modi[mirnaid]+=header+"\n" ;
 															if(!hashterizer.ContainsKey(header))
 															{
 												
@@ -1508,44 +1508,44 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												MatchCollection mn=Regex.Matches(found_mature_in_aln[maturereadid],re4);
 												
-												string rcs=mn[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
-												string rcs1=mn[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
-												int rtq=int.Parse(mn[0].Groups[3].Value.ToString());
+												string mirnaid=mn[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
+												string mirnaseq=mn[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
+												int mirnacount=int.Parse(mn[0].Groups[3].Value.ToString());
 										
-												string re9="^([ATGC]+)"+rcs1+"$";
+												string re9="^([ATGC]+)"+mirnaseq+"$";
 												
-												string Mods55 = null;
+												string modseq = null;
 												classrnaresult=0;
 												if(option5A.Equals("yes"))
 												{
 													Match m55=Regex.Match(newmatturemod2,re9,RegexOptions.IgnoreCase);
 													if(m55.Success){
 												
-														Mods55=m55.Groups[1].Value.ToString();
+														modseq=m55.Groups[1].Value.ToString();
 														classrnaresult=1;
 												
-														if(countofentry<rtq || !other.Equals("yes"))
-														if (prime5addition.ContainsKey(Mods55))
+														if(countofentry<mirnacount || !other.Equals("yes"))
+														if (prime5addition.ContainsKey(modseq))
 														{
-															prime5addition[Mods55]=Convert.ToInt64(prime5addition[Mods55])+Convert.ToInt64(countofentry);
+															prime5addition[modseq]=Convert.ToInt64(prime5addition[modseq])+Convert.ToInt64(countofentry);
 														}
 												
 														else
 														{
-															prime5addition[Mods55]=Convert.ToInt64(countofentry);
+															prime5addition[modseq]=Convert.ToInt64(countofentry);
 														}
 											
-														if(countofentry>=rtq)
+														if(countofentry>=mirnacount)
 														{
 															if(other.Equals("yes"))
 															{
 													
 															}
 															else{
-																modline=rcs+"\t"+rtq.ToString()+"\t"+header+"\t"+countofentry+"\t"+"5' addition"+"\t"+Mods55+"\t"+rcs1+"\t"+rcs1.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
+																modline=mirnaid+"\t"+mirnacount.ToString()+"\t"+header+"\t"+countofentry+"\t"+"5' addition"+"\t"+modseq+"\t"+mirnaseq+"\t"+mirnaseq.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
 												
 												
-																mature2modi[rcs]+=header+"\n";
+																mature2modi[mirnaid]+=header+"\n";
 																final_array_output.Add(modline);
 												
 																Console.Write("I");
@@ -1563,11 +1563,11 @@ public static void RunNGS(string filename_ngs,int readthresh)
 														else
 														{
 												
-															modline=rcs+"\t"+rtq.ToString()+"\t"+header+"\t"+countofentry+"\t"+"5' addition"+"\t"+Mods55+"\t"+rcs1+"\t"+rcs1.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
+															modline=mirnaid+"\t"+mirnacount.ToString()+"\t"+header+"\t"+countofentry+"\t"+"5' addition"+"\t"+modseq+"\t"+mirnaseq+"\t"+mirnaseq.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
 												
 															final_array_output.Add(modline);
 											
-															mature2modi[rcs]+=header+"\n" ;
+															mature2modi[mirnaid]+=header+"\n" ;
 															Console.Write("I");
 															if(!hashterizer.ContainsKey(header))
 															{
@@ -1583,40 +1583,40 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												}
 												if((option3A.Equals("yes"))&& classrnaresult!=1)
 												{
-													Match m555=Regex.Match(newmatturemod2,"^"+rcs1+"([ATGC]+)$",RegexOptions.IgnoreCase);
+													Match m555=Regex.Match(newmatturemod2,"^"+mirnaseq+"([ATGC]+)$",RegexOptions.IgnoreCase);
 										
 													if(m555.Success){
 														classrnaresult=1;
 													
-														Mods55=m555.Groups[1].Value.ToString();
+														modseq=m555.Groups[1].Value.ToString();
 													
-														if(countofentry<rtq || !other.Equals("yes"))
-														if (prime3addition.ContainsKey(Mods55))
+														if(countofentry<mirnacount || !other.Equals("yes"))
+														if (prime3addition.ContainsKey(modseq))
 														{
-															prime3addition[Mods55]=Convert.ToInt64(prime3addition[Mods55])+Convert.ToInt64(countofentry);
+															prime3addition[modseq]=Convert.ToInt64(prime3addition[modseq])+Convert.ToInt64(countofentry);
 														
 														}
 													
 														else
 														{
-															prime3addition[Mods55]=Convert.ToInt64(countofentry);
+															prime3addition[modseq]=Convert.ToInt64(countofentry);
 														
 														}
 												
-														if(countofentry>=rtq)
+														if(countofentry>=mirnacount)
 														{
 															if(other.Equals("yes"))
 															{
 													
 															}
 															else{
-																modline=rcs+"\t"+rtq.ToString()+"\t"+header+"\t"+countofentry+"\t"+"3' addition"+"\t"+Mods55+"\t"+rcs1+"\t"+rcs1.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
+																modline=mirnaid+"\t"+mirnacount.ToString()+"\t"+header+"\t"+countofentry+"\t"+"3' addition"+"\t"+modseq+"\t"+mirnaseq+"\t"+mirnaseq.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
 												 	
 												 			
 												 	
 																final_array_output.Add(modline);
 																Console.Write("I");
-																mature2modi[rcs]+=header+"\n" ;
+																mature2modi[mirnaid]+=header+"\n" ;
 																if(!hashterizer.ContainsKey(header))
 																{
 													
@@ -1631,11 +1631,11 @@ public static void RunNGS(string filename_ngs,int readthresh)
 														else
 														{
 												
-															modline=rcs+"\t"+rtq.ToString()+"\t"+header+"\t"+countofentry+"\t"+"3' addition"+"\t"+Mods55+"\t"+rcs1+"\t"+rcs1.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
+															modline=mirnaid+"\t"+mirnacount.ToString()+"\t"+header+"\t"+countofentry+"\t"+"3' addition"+"\t"+modseq+"\t"+mirnaseq+"\t"+mirnaseq.Length.ToString()+"\t"+newmatturemod2+"\t"+newmatturemod2.Length.ToString();
 												
 															final_array_output.Add(modline);
 															Console.Write("I");
-															mature2modi[rcs]+=header+"\n" ;
+															mature2modi[mirnaid]+=header+"\n" ;
 															if(!hashterizer.ContainsKey(header))
 															{
 												
