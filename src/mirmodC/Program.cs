@@ -1012,7 +1012,7 @@ namespace mirmodC
 							if(mirna_to_5modification.ContainsKey(newid))
 							{
 								
-								mirna_to_5modification[newid]=Convert.ToInt64(mirna_to_5modification[newid]) +Convert.ToInt64(iter);
+								mirna_to_5modification[newid]=mirna_to_5modification[newid] +iter;
 								
 							}
 							
@@ -1023,7 +1023,7 @@ namespace mirmodC
 								
 								
 								
-								mirna_to_5modification[newid]=Convert.ToInt64(iter);
+								mirna_to_5modification[newid]=iter;
 								
 								
 								
@@ -1038,14 +1038,14 @@ namespace mirmodC
                     	
                     	if(mirna_to_3modification.ContainsKey(newid))
                     	{
-                    		mirna_to_3modification[newid]=Convert.ToInt64(mirna_to_3modification[newid]) +Convert.ToInt64(iter);
+                    		mirna_to_3modification[newid]=mirna_to_3modification[newid] +iter;
 									
                     	}
                     	
                     	
                     	else
                     	{
-                    		mirna_to_3modification[newid]=Convert.ToInt64(iter);
+                    		mirna_to_3modification[newid]=iter;
                     		
                     	}
                     }
@@ -1162,7 +1162,7 @@ namespace mirmodC
 						totalmodifiedvalue=count_three_count+count_five_count;
 						totalmodtemp=totalmodifiedvalue-countofthatentry;
 						
-						datagrid7[newid]=Convert.ToInt64(totalmodtemp);
+						datagrid7[newid]=totalmodtemp;
 						
 						
 						alignkid=mature2modi[newid].ToString();
@@ -1198,7 +1198,7 @@ namespace mirmodC
 								
 					resultMan = numOfseqs*pquantityer;
 					
-					iList.Add((double) resultMan);				
+					iList.Add(resultMan);				
 				}
 				
 				 sd=getStandardDeviation(iList);
@@ -1242,7 +1242,7 @@ namespace mirmodC
 			            double sums=0.00;
 			            foreach (double value in doubleList)
 			            {
-			            	sums=(double)value;
+			            	sums=value;
 			                    sumOfSquaresOfDifferences =sumOfSquaresOfDifferences+ sums * sums;
 			            }
 			            double degfree = sumOfSquaresOfDifferences/(doubleList.Count-1);
@@ -1312,11 +1312,11 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												MatchCollection mn=Regex.Matches(found_mature_in_aln[maturereadid],re4,RegexOptions.IgnoreCase);
 												
-												string mirnaid=mn[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
-												string mirnaseq=mn[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
+												string mirnaid=mn[0].Groups[2].Value.Replace("\\s",string.Empty);
+												string mirnaseq=mn[0].Groups[1].Value.Replace("\\s",string.Empty);
 												    
 												
-												int mirnacount=int.Parse(mn[0].Groups[3].Value.ToString());
+												int mirnacount=int.Parse(mn[0].Groups[3].Value);
 												
 												string re9="^([ATGC]+)"+newmatturemod2+"$";
 												
@@ -1329,18 +1329,18 @@ public static void RunNGS(string filename_ngs,int readthresh)
 													Match m55=Regex.Match(mirnaseq,re9,RegexOptions.IgnoreCase);
 													if(m55.Success){
 												
-														modseq=m55.Groups[1].Value.ToString();
+														modseq=m55.Groups[1].Value;
 														classrnaresult=1;
 												
 														if(countofentry<mirnacount || !other.Equals("yes"))
 														if (prime5trimming.ContainsKey(modseq))
 														{
-															prime5trimming[modseq]=Convert.ToInt64(prime5trimming[modseq])+Convert.ToInt64(countofentry);
+															prime5trimming[modseq]=prime5trimming[modseq]+countofentry;
 														}
 												
 														else
 														{
-															prime5trimming[modseq]=Convert.ToInt64(countofentry);
+															prime5trimming[modseq]=countofentry;
 														}
 												
 														if(found_mature_in_aln.ContainsKey(header))
@@ -1351,8 +1351,8 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												
 															MatchCollection mn557=Regex.Matches(found_mature_in_aln[header].ToString(),re9557,RegexOptions.IgnoreCase);
-															string newmirnaid=mn557[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
-															string newmirnaseq=mn557[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
+															string newmirnaid=mn557[0].Groups[2].Value.Replace("\\s",string.Empty);
+															string newmirnaseq=mn557[0].Groups[1].Value.Replace("\\s",string.Empty);
 													
 												
 															miRNA2miRNA[mirnaid]=mirnaid+"\t"+mirnaseq+"\t"+mirnacount+"\t"+newmirnaid+"\t"+newmirnaseq+"\t"+modseq+"\t"+countofentry;
@@ -1410,18 +1410,18 @@ public static void RunNGS(string filename_ngs,int readthresh)
 										
 													if(m555.Success){
 														classrnaresult=1;
-														modseq=m555.Groups[1].Value.ToString();
+														modseq=m555.Groups[1].Value;
 													
 														if(countofentry<mirnacount || !other.Equals("yes"))
 														if (prime3trimming.ContainsKey(modseq))
 														{
-															prime3trimming[modseq]=Convert.ToInt64(prime3trimming[modseq])+Convert.ToInt64(countofentry);
+															prime3trimming[modseq]=prime3trimming[modseq]+countofentry;
 													
 														}
 												
 														else
 														{
-															prime3trimming[modseq]=Convert.ToInt64(countofentry);
+															prime3trimming[modseq]=countofentry;
 													
 														}
 												
@@ -1433,8 +1433,8 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												
 															MatchCollection mn557=Regex.Matches(found_mature_in_aln[header].ToString(),re9557,RegexOptions.IgnoreCase);
-															string newmirnaid=mn557[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
-															string newmirnaseq=mn557[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
+															string newmirnaid=mn557[0].Groups[2].Value.Replace("\\s",string.Empty);
+															string newmirnaseq=mn557[0].Groups[1].Value.Replace("\\s",string.Empty);
 													
 															miRNA2miRNA[mirnaid]=mirnaid+"\t"+mirnaseq+"\t"+mirnacount+"\t"+newmirnaid+"\t"+newmirnaseq+"\t"+modseq+"\t"+countofentry;
 													
@@ -1508,9 +1508,9 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 												MatchCollection mn=Regex.Matches(found_mature_in_aln[maturereadid],re4);
 												
-												string mirnaid=mn[0].Groups[2].Value.ToString().Replace("\\s",string.Empty);
-												string mirnaseq=mn[0].Groups[1].Value.ToString().Replace("\\s",string.Empty);
-												int mirnacount=int.Parse(mn[0].Groups[3].Value.ToString());
+												string mirnaid=mn[0].Groups[2].Value.Replace("\\s",string.Empty);
+												string mirnaseq=mn[0].Groups[1].Value.Replace("\\s",string.Empty);
+												int mirnacount=int.Parse(mn[0].Groups[3].Value);
 										
 												string re9="^([ATGC]+)"+mirnaseq+"$";
 												
@@ -1521,18 +1521,18 @@ public static void RunNGS(string filename_ngs,int readthresh)
 													Match m55=Regex.Match(newmatturemod2,re9,RegexOptions.IgnoreCase);
 													if(m55.Success){
 												
-														modseq=m55.Groups[1].Value.ToString();
+														modseq=m55.Groups[1].Value;
 														classrnaresult=1;
 												
 														if(countofentry<mirnacount || !other.Equals("yes"))
 														if (prime5addition.ContainsKey(modseq))
 														{
-															prime5addition[modseq]=Convert.ToInt64(prime5addition[modseq])+Convert.ToInt64(countofentry);
+															prime5addition[modseq]=prime5addition[modseq]+countofentry;
 														}
 												
 														else
 														{
-															prime5addition[modseq]=Convert.ToInt64(countofentry);
+															prime5addition[modseq]=countofentry;
 														}
 											
 														if(countofentry>=mirnacount)
@@ -1588,18 +1588,18 @@ public static void RunNGS(string filename_ngs,int readthresh)
 													if(m555.Success){
 														classrnaresult=1;
 													
-														modseq=m555.Groups[1].Value.ToString();
+														modseq=m555.Groups[1].Value;
 													
 														if(countofentry<mirnacount || !other.Equals("yes"))
 														if (prime3addition.ContainsKey(modseq))
 														{
-															prime3addition[modseq]=Convert.ToInt64(prime3addition[modseq])+Convert.ToInt64(countofentry);
+															prime3addition[modseq]=prime3addition[modseq]+countofentry;
 														
 														}
 													
 														else
 														{
-															prime3addition[modseq]=Convert.ToInt64(countofentry);
+															prime3addition[modseq]=countofentry;
 														
 														}
 												
