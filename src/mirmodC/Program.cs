@@ -1259,7 +1259,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 		string header=null;
 		
 		long low=0;
-		Hashtable hashterizer=new Hashtable();
+		Hashtable countedreads=new Hashtable();
 		int countofentry=0;
 		
 		Regex match2=new Regex("_x(\\d*)");
@@ -1267,7 +1267,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 		string newmatturemod2=null;
 		string newmatturemod1=null;
 		string modline=null;
-		int entryprize=0;
+		int entrystarted=0;
 		
 		
 		Regex match=new Regex(">");
@@ -1280,7 +1280,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 					if( prime != '>' && sr_ngs.EndOfStream ) newmatturemod1 += prime.ToString();
 					if( prime == '>' || sr_ngs.EndOfStream ) {
 						
-						if (entryprize != 0) {
+						if (entrystarted != 0) {
 							
 							low+=System.Text.Encoding.UTF8.GetByteCount(newmatturemod1);
 							
@@ -1372,12 +1372,12 @@ public static void RunNGS(string filename_ngs,int readthresh)
 																mature2modi[mirnaid]+=header+"\n";
 												
 																final_array_output.Add(modline);
-																if(!hashterizer.ContainsKey(header))
+																if(!countedreads.ContainsKey(header))
 																{
 													
 																	total_modified_reads_with_5T+=countofentry;
 													
-																	hashterizer[header]=1;
+																	countedreads[header]=1;
 													
 																}
 												
@@ -1392,13 +1392,13 @@ public static void RunNGS(string filename_ngs,int readthresh)
 															Console.Write("I");
 															mature2modi[mirnaid]+=header+"\n" ;
 															final_array_output.Add(modline);
-															if(!hashterizer.ContainsKey(header))
+															if(!countedreads.ContainsKey(header))
 															{
 												
 																total_modified_reads_with_5T+=countofentry;
 													
 												
-																hashterizer[header]=1;
+																countedreads[header]=1;
 												
 															}
 														}
@@ -1455,12 +1455,12 @@ public static void RunNGS(string filename_ngs,int readthresh)
 												
 																final_array_output.Add(modline);
 																Console.Write("I");
-																if(!hashterizer.ContainsKey(header))
+																if(!countedreads.ContainsKey(header))
 																{
 																	total_modified_reads_with_3T+=countofentry;
 													
 													
-																	hashterizer[header]=1;
+																	countedreads[header]=1;
 													
 																}
 															}
@@ -1476,14 +1476,14 @@ public static void RunNGS(string filename_ngs,int readthresh)
 											
 															Console.Write("I");
 															mature2modi[mirnaid]+=header+"\n" ;
-															if(!hashterizer.ContainsKey(header))
+															if(!countedreads.ContainsKey(header))
 															{
 												
 												
 																total_modified_reads_with_3T+=countofentry;
 												
 												
-																hashterizer[header]=1;
+																countedreads[header]=1;
 												
 															}
 														}
@@ -1549,12 +1549,12 @@ public static void RunNGS(string filename_ngs,int readthresh)
 																final_array_output.Add(modline);
 												
 																Console.Write("I");
-																if(!hashterizer.ContainsKey(header))
+																if(!countedreads.ContainsKey(header))
 																{
 													
 																	total_modified_reads_with_5A+=countofentry;
 												
-																	hashterizer[header]=1;
+																	countedreads[header]=1;
 													
 																}
 															}
@@ -1569,13 +1569,13 @@ public static void RunNGS(string filename_ngs,int readthresh)
 											
 															mature2modi[mirnaid]+=header+"\n" ;
 															Console.Write("I");
-															if(!hashterizer.ContainsKey(header))
+															if(!countedreads.ContainsKey(header))
 															{
 												
 																total_modified_reads_with_5A+=countofentry;
 												
 												
-																hashterizer[header]=1;
+																countedreads[header]=1;
 												
 															}
 														}
@@ -1617,12 +1617,12 @@ public static void RunNGS(string filename_ngs,int readthresh)
 																final_array_output.Add(modline);
 																Console.Write("I");
 																mature2modi[mirnaid]+=header+"\n" ;
-																if(!hashterizer.ContainsKey(header))
+																if(!countedreads.ContainsKey(header))
 																{
 													
 																	total_modified_reads_with_3A+=countofentry;
 												
-																	hashterizer[header]=1;
+																	countedreads[header]=1;
 													
 																}
 															}
@@ -1636,12 +1636,12 @@ public static void RunNGS(string filename_ngs,int readthresh)
 															final_array_output.Add(modline);
 															Console.Write("I");
 															mature2modi[mirnaid]+=header+"\n" ;
-															if(!hashterizer.ContainsKey(header))
+															if(!countedreads.ContainsKey(header))
 															{
 												
 																total_modified_reads_with_3A+=countofentry;
 												
-																hashterizer[header]=1;
+																countedreads[header]=1;
 												
 															}
 														}
@@ -1665,7 +1665,7 @@ public static void RunNGS(string filename_ngs,int readthresh)
 						}
 						
 						newmatturemod1 = null;
-						entryprize = 1;
+						entrystarted = 1;
 
 					} else {
 						newmatturemod1 += prime.ToString();
